@@ -25,6 +25,9 @@ namespace LanriNex
 		private static readonly Dictionary<int, drvData> raceDriver = new Dictionary<int, drvData>();
 		private static int drvCount = 0;
 		
+		//cars in the result list, in the order in which they were added
+		private static readonly List<drvData> resultDrv = new List<drvData>();
+		
 		#region Wind Form stuff
 		private System.Windows.Forms.Button btnStart;
 		private System.Windows.Forms.Label lblTdelay;
@@ -440,6 +443,7 @@ namespace LanriNex
 				
 				drvCount = 0;
 				raceDriver.Clear();
+				resultDrv.Clear();
 				
 				drvData.resRace();
 				
@@ -651,6 +655,94 @@ namespace LanriNex
 				
 				// Lamps are 80 px squares with 10 px gaps, at x = 50, 140, 230, 320 and 410.
 				n2 = n2 + r + 10;
+			}
+		}
+		
+		//header row at index 0, one panel per car at 1..n, below the lamps
+		private void createDriverTable (int n)
+		{
+			string[] header = {"Name", "TPNr", "beste", "Schnitt", "Runden", "Zeit"};
+			int[] x = {10, 230, 340, 450, 560, 670, 820};
+			Label[] cells = null;
+			Panel pnl = null;
+			Button btn = null;
+			
+			panelArr = new Panel [n + 1];
+			arLblName = new Label [n + 1];
+			arLblTPNr = new Label [n + 1];
+			arLblBest = new Label [n + 1];
+			arLblAvg = new Label [n + 1];
+			arLblLaps = new Label [n + 1];
+			arLbltime = new Label [n + 1];
+			
+			for (int n_index = 0; n_index <= n; n_index += 1)
+			{
+				pnl = new Panel();
+				pnl.SetBounds (posx, posy + n_index * 44, 972, 40);
+				pnl.BorderStyle = BorderStyle.FixedSingle;
+				cells = new Label [6];
+				for (int col = 0; col < 6; col += 1)
+				{
+					cells[col] = new Label();
+					cells[col].SetBounds (x[col], 8, x[col + 1] - x[col] - 10, 24);
+					cells[col].Font = new System.Drawing.Font ("Tahoma", 12F);
+					if (n_index == 0) cells[col].Text = header[col];
+					pnl.Controls.Add (cells[col]);
+				}
+				arLblName[n_index] = cells[0];
+				arLblTPNr[n_index] = cells[1];
+				arLblBest[n_index] = cells[2];
+				arLblAvg[n_index] = cells[3];
+				arLblLaps[n_index] = cells[4];
+				arLbltime[n_index] = cells[5];
+				
+				if (n_index > 0)
+				{
+					btn = new Button();
+					btn.SetBounds (x[6], 6, 90, 26);
+					btn.Text = "Runden";
+					btn.Click += new EventHandler (this.btnShowLaps_Click);
+					pnl.Controls.Add (btn);
+				}
+				panelArr[n_index] = pnl;
+				Controls.Add (pnl);
+			}
+		}
+		
+		// Adds the finished cars in the order in which they finished. At deadtime the cars still
+		// out follow, most laps first, then shortest time, and the list goes to the race log.
+		private void dispResult ()
+		{
+			List<drvData> outDrv = new List<drvData>();
+			
+			foreach (drvData drv in raceDriver.Values)
+			{
+				if (drv.finished && !resultDrv.Contains (drv))
+				{
+					resultDrv.Add (drv);
+					addLvItem (drv);
+				}
+				else if (!drv.finished)
+				{
+					outDrv.Add (drv);
+				}
+			}
+			if (deadtime)
+			{
+				outDrv.Sort (delegate (drvData a, drvData b)
+				{
+					if (a.getLapCountRace() != b.getLapCountRace())
+						return b.getLapCountRace().CompareTo (a.getLapCountRace());
+					return a.getOverallTime().CompareTo (b.getOverallTime());
+				});
+				foreach (drvData drv in outDrv)
+				{
+					// marked finished, so a later pass neither counts nor lists it again
+					drv.finished = true;
+					resultDrv.Add (drv);
+					addLvItem (drv);
+				}
+				lvItemsToLog();
 			}
 		}
 		
