@@ -396,19 +396,19 @@ namespace LanriNex
 				{
 					startDelay = 0;
 				}
-				else
+				else if (!int.TryParse (tbDelay.Text, out startDelay))
 				{
-					startDelay = Convert.ToInt32 (tbDelay.Text);
+					MessageBox.Show ("Ungültiger Wert!");
+					return;
 				}
 				
 				if (rbLaps.Checked)
 				{
-					if (tbLapLimit.Text == "")
+					if (!int.TryParse (tbLapLimit.Text, out lapLimit))
 					{
 						MessageBox.Show ("Ungültiger Wert!");
 						return;
 					}
-					lapLimit = Convert.ToInt32 (tbLapLimit.Text);
 				}
 				
 				if (rbTime.Checked)
@@ -433,6 +433,7 @@ namespace LanriNex
 				limitReached = false;
 				drvData.raceOver = false;
 				deadtime = false;
+				tEnd.Enabled = false;
 				
 				tStart.Interval = 1000;
 				tStart.Enabled = true;

@@ -245,6 +245,11 @@ namespace LanriNex.Tests
 			Assert.Equal (new[] {"Anna"}, lv.Items.Cast<ListViewItem>().Select (i => i.SubItems[1].Text));
 			this.pass ("102 50000\n");
 			Assert.Equal (new[] {"Anna", "102"}, lv.Items.Cast<ListViewItem>().Select (i => i.SubItems[1].Text));
+			
+			// a new race started within 30 s of the leader's finish is not closed by that finish
+			this.field<Button> ("btnStart").PerformClick();
+			this.go();
+			Assert.False (this.field<System.Windows.Forms.Timer> ("tEnd").Enabled);
 		}
 		
 		[Fact]
