@@ -269,9 +269,7 @@ namespace LanriNex
 		/// </summary>
 		private int getIndex (object sender)
 		{
-			Panel senderctrl = null;
-			
-			senderctrl = (Panel) ((Button) sender).Parent;
+			Panel senderctrl = (Panel) ((Button) sender).Parent;
 			for (int n_index = 1; n_index < panelArr.Length; n_index +=1)
 			{
 				if (ReferenceEquals(panelArr[n_index], senderctrl))
@@ -282,8 +280,7 @@ namespace LanriNex
 
 		private void qRace_Shown (object sender, System.EventArgs e)
 		{
-			System.Drawing.Size cs = new System.Drawing.Size (988, 621);
-			this.ClientSize = cs;
+			this.ClientSize = new System.Drawing.Size (988, 621);
 			// The designer leaves tStart enabled, so it is stopped here before any race is armed.
 			this.tStart.Enabled = false;
 			
@@ -345,7 +342,7 @@ namespace LanriNex
 				}
 				// After the fifth lamp the wait before going dark is random: the rand value modulo
 				// 1000 plus 1000 ms, so drivers cannot time the start.
-				if (startCounter == 5) this.tStart.Interval = (int) ((Module1.rand() % 1000.0) + 1000.0);
+				if (startCounter == 5) this.tStart.Interval = Module1.rand() % 1000 + 1000;
 				// All lamps go off and enRace is set here, so lap timing only begins at the go
 				// signal.
 				if (startCounter > 5)
@@ -572,25 +569,23 @@ namespace LanriNex
 				
 			arLblName[panelIndex].Text = drvName.getName(drv.getTPNr());
 			arLblTPNr[panelIndex].Text =  Convert.ToString (drv.getTPNr());
-			arLblBest[panelIndex].Text =  Convert.ToString (String.Format ("{0:0.00}",drv.getBestLapRace()));
-			arLblAvg[panelIndex].Text =  Convert.ToString (String.Format ("{0:0.00}",drv.getAvgLapRace()));
+			arLblBest[panelIndex].Text =  String.Format ("{0:0.00}",drv.getBestLapRace());
+			arLblAvg[panelIndex].Text =  String.Format ("{0:0.00}",drv.getAvgLapRace());
 			arLblLaps[panelIndex].Text =  Convert.ToString (drv.getLapCountRace());
 			// Shows minutes and seconds, e.g. 125.5 s gives "2:05.50".
-			arLbltime[panelIndex].Text =  string.Format ("{0}:{1:00.00}",(int) ( (double) drv.getOverallTime() / 60.0), (double) drv.getOverallTime() - ((int) ( (double) drv.getOverallTime() / 60.0) * 60));
+			arLbltime[panelIndex].Text =  string.Format ("{0}:{1:00.00}",(int) (drv.getOverallTime() / 60.0), drv.getOverallTime() - ((int) (drv.getOverallTime() / 60.0) * 60));
 		}
 		
 		private void addLvItem (drvData drv)
 		{
-			string[] str = null;
-			
-			str = new string[5];
+			string[] str = new string[5];
 			// Placing rises with each call, so rank is the order in which dispResult adds cars.
 			placing+=1;
 			
 			str[0] = Convert.ToString (placing);
 			str[1] = drvName.getName (drv.getTPNr());
 			str[2] = Convert.ToString (drv.getLapCountRace());
-			str[3] = string.Format ("{0}:{1:00.00}",(int) ((double) drv.getOverallTime() / 60), (double) drv.getOverallTime() - ((int) ((double) drv.getOverallTime() / 60) * 60));
+			str[3] = string.Format ("{0}:{1:00.00}",(int) (drv.getOverallTime() / 60), drv.getOverallTime() - ((int) (drv.getOverallTime() / 60) * 60));
 			str[4] = string.Format ("{0:0.00}",drv.getBestLapRace());
 			
 			lvResult.Items.Add (new ListViewItem(str));
@@ -599,16 +594,11 @@ namespace LanriNex
 		private void lvItemsToLog ()
 		{
 			string logstr = null;
-			ListViewItem item = null;
 			
-			item = null;
-			logstr = null;
 			logging.writeRaceResult ("Platz\tName\t\t\tRunden\tZeit\tbeste");
 			
-			IEnumerator itemEnumerator = lvResult.Items.GetEnumerator();
-            while (itemEnumerator.MoveNext())
+			foreach (ListViewItem item in lvResult.Items)
             {
-                item = (System.Windows.Forms.ListViewItem) itemEnumerator.Current;
                 logstr = "";
                 logstr += item.SubItems[0].Text + "\t";
                 logstr += item.SubItems[1].Text + "\t\t";
@@ -637,18 +627,13 @@ namespace LanriNex
 		private void drawStartingLights ()
 		{
 			int n2 = 50;
-			
-			customLbl lbl = null;
-			
-			arLblStart = new customLbl [5];
-
-			n2 = 50;
-			int idx = 0;
 			int r = 80;
 			
-			for (idx = 0; idx < 5 ; idx += 1)
+			arLblStart = new customLbl [5];
+			
+			for (int idx = 0; idx < 5 ; idx += 1)
 			{
-				lbl = new customLbl();
+				customLbl lbl = new customLbl();
 				lbl.SetBounds (n2, 100, r, r);
 				lbl.BackColor = System.Drawing.SystemColors.Control;
 				arLblStart[idx] = lbl;
@@ -758,8 +743,7 @@ namespace LanriNex
 		{
 			int panelIndex = getIndex (sender);
 			
-			showLaps logShowLaps = null;
-			logShowLaps = new showLaps (logging.dispRaceLaps(arLblName[panelIndex].Text), arLblName[panelIndex].Text);
+			showLaps logShowLaps = new showLaps (logging.dispRaceLaps(arLblName[panelIndex].Text), arLblName[panelIndex].Text);
 			logShowLaps.ShowDialog();
         }
 		
