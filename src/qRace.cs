@@ -1,9 +1,7 @@
 using System; 
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace LanriNex
@@ -51,7 +49,7 @@ namespace LanriNex
 		/// Clean up any resources being used.
 		/// </summary>
 		[System.Diagnostics.DebuggerNonUserCode]
-		protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing) {
 				try {
