@@ -283,7 +283,7 @@ namespace LanriNex
 			this.tStart.Enabled = false;
 			
 			//seed rand
-			Module1.srand ((uint) Module1.time (0));
+			crt.srand ((uint) crt.time (0));
 			
 			this.createDriverTable (8);
 			this.drawStartingLights();
@@ -340,7 +340,7 @@ namespace LanriNex
 				}
 				// After the fifth lamp the wait before going dark is random: the rand value modulo
 				// 1000 plus 1000 ms, so drivers cannot time the start.
-				if (startCounter == 5) this.tStart.Interval = Module1.rand() % 1000 + 1000;
+				if (startCounter == 5) this.tStart.Interval = crt.rand() % 1000 + 1000;
 				// All lamps go off and enRace is set here, so lap timing only begins at the go
 				// signal.
 				if (startCounter > 5)

@@ -5,7 +5,7 @@ namespace LanriNex
 	/// <summary>
 	/// The C runtime's time, srand and rand, as qRace calls them.
 	/// </summary>
-	public static class Module1
+	public static class crt
 	{
 		private static uint seed = 1;
 		
