@@ -624,21 +624,21 @@ namespace LanriNex
 		//draw the 5 ligths signaling the start sequence
 		private void drawStartingLights ()
 		{
-			int n2 = 50;
-			int r = 80;
+			int x = 50;
+			int size = 80;
 			
 			arLblStart = new customLbl [5];
 			
 			for (int idx = 0; idx < 5 ; idx += 1)
 			{
 				customLbl lbl = new customLbl();
-				lbl.SetBounds (n2, 100, r, r);
+				lbl.SetBounds (x, 100, size, size);
 				lbl.BackColor = System.Drawing.SystemColors.Control;
 				arLblStart[idx] = lbl;
 				Controls.Add (lbl);
 				
 				// Lamps are 80 px squares with 10 px gaps, at x = 50, 140, 230, 320 and 410.
-				n2 = n2 + r + 10;
+				x = x + size + 10;
 			}
 		}
 		
